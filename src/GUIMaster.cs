@@ -89,9 +89,8 @@ public class GUIMaster : MonoBehaviour
 		}
 		else // Keyboard - Joystick - Swipe Inputs
 		{
-			// Stays 0 here, so the swipe conditions below never fire unless GetSwipeDirection
-			// fills it.
-			int swipeDirection = 0;
+			int swipeDirection;
+			GetSwipeDirection(50f, out swipeDirection);
 
 			// For keyboard input
 			if (Input.GetButton("KeyboardUp") || Input.GetAxis("JoystickY") < -0.25f)
@@ -355,6 +354,7 @@ public class GUIMaster : MonoBehaviour
 		if (myAudio.isPlaying) myAudio.Stop();
 
 		PlayOneShot(clickButtonSFX);
+		TimeAttackMode.HardReset();
 
 		StartCoroutine(WaitForSFX("Level 1", clickButtonSFX.length, true));
 	}

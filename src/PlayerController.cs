@@ -61,7 +61,7 @@ public class PlayerController : MonoBehaviour {
   {
     if (GameMaster.instance.isGamePaused || GameMaster.instance.isGameEnded) return;
 
-    if (GUIMaster.instance.triggeredButton == GUIMaster.TriggeredButton.None && !CameraController.instance.isRotating)
+    if (GUIMaster.instance.triggeredButton == GUIMaster.TriggeredButton.Directions && !CameraController.instance.isRotating)
     {
       CameraController.instance.UpdateCamera();
     }

@@ -1,0 +1,158 @@
+// Stands in for NGUI: the widgets, UICamera and the colour and scale tweens that src/ uses. Nothing is drawn.
+using UnityEngine;
+
+public class UIRect : MonoBehaviour
+{
+	public class AnchorPoint
+	{
+		public float relative;
+		public float absolute;
+
+		public void Set(float relative, float absolute)
+		{
+			this.relative = relative;
+			this.absolute = absolute;
+		}
+	}
+}
+
+public class UIWidget : UIRect
+{
+	public Color color = Color.white;
+	public int width = 100;
+	public int height = 100;
+	public AnchorPoint leftAnchor = new AnchorPoint();
+	public AnchorPoint rightAnchor = new AnchorPoint();
+
+	public float alpha
+	{
+		get { return color.a; }
+		set { color.a = value; }
+	}
+}
+
+public class UILabel : UIWidget
+{
+	public enum Effect { None, Shadow, Outline }
+
+	public string text = "";
+	public int fontSize = 16;
+	public Effect effectStyle = Effect.None;
+	public Color effectColor = Color.black;
+}
+
+public class UISprite : UIWidget
+{
+	public string spriteName = "";
+	public float fillAmount = 1f;
+}
+
+public class UIInput : MonoBehaviour
+{
+	public string value = "";
+}
+
+public class UIRoot : MonoBehaviour
+{
+	public int maximumHeight = 1536;
+}
+
+public class UICamera : MonoBehaviour
+{
+	public delegate void OnScreenResize();
+
+	// What the pointer is over; set by the host, as NGUI's raycasts are not rebuilt.
+	public static RaycastHit lastHit;
+	public static OnScreenResize onScreenResize;
+
+	int lastWidth, lastHeight;
+
+	void Awake()
+	{
+		lastWidth = Screen.width;
+		lastHeight = Screen.height;
+	}
+
+	void Update()
+	{
+		if (Screen.width == lastWidth && Screen.height == lastHeight)
+			return;
+		lastWidth = Screen.width;
+		lastHeight = Screen.height;
+		if (onScreenResize != null)
+			onScreenResize();
+	}
+}
+
+public class TweenColor : MonoBehaviour
+{
+	UIWidget widget;
+	Color from, to;
+	float duration, elapsed;
+
+	public static TweenColor Begin(GameObject go, float duration, Color color)
+	{
+		TweenColor tween = go.GetComponent<TweenColor>();
+		if (tween == null)
+			tween = go.AddComponent<TweenColor>();
+		tween.widget = go.GetComponent<UIWidget>();
+		tween.from = tween.widget != null ? tween.widget.color : color;
+		tween.to = color;
+		tween.duration = duration;
+		tween.elapsed = 0f;
+		tween.enabled = duration > 0f;
+		if (duration <= 0f)
+			tween.Apply(1f);
+		return tween;
+	}
+
+	void Update()
+	{
+		elapsed += Time.deltaTime;
+		float t = elapsed >= duration ? 1f : elapsed / duration;
+		Apply(t);
+		if (t >= 1f)
+			enabled = false;
+	}
+
+	void Apply(float t)
+	{
+		if (widget != null)
+			widget.color = t >= 1f ? to : Color.Lerp(from, to, t);
+	}
+}
+
+public class TweenScale : MonoBehaviour
+{
+	Vector3 from, to;
+	float duration, elapsed;
+
+	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
+	{
+		TweenScale tween = go.GetComponent<TweenScale>();
+		if (tween == null)
+			tween = go.AddComponent<TweenScale>();
+		tween.from = go.transform.localScale;
+		tween.to = scale;
+		tween.duration = duration;
+		tween.elapsed = 0f;
+		tween.enabled = duration > 0f;
+		if (duration <= 0f)
+			tween.Apply(1f);
+		return tween;
+	}
+
+	void Update()
+	{
+		elapsed += Time.deltaTime;
+		float t = elapsed >= duration ? 1f : elapsed / duration;
+		Apply(t);
+		if (t >= 1f)
+			enabled = false;
+	}
+
+	void Apply(float t)
+	{
+		transform.localScale = t >= 1f ? to : Vector3.Lerp(from, to, t);
+	}
+}

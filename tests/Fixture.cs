@@ -1,0 +1,54 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The one helper: every test starts from an empty world and fresh static game state, builds the
+/// pieces of its scene and steps frames.
+/// </summary>
+public abstract class World : IDisposable
+{
+	public const float Frame = 1f / 60f;
+
+	protected World()
+	{
+		Host.Clear();
+		Host.sceneLoader = null;
+		PlayerPrefs.DeleteAll();
+		TimeAttackMode.isTimeAttackMode = false;
+		TimeAttackMode.timeAttackSpan = TimeSpan.Zero;
+		GUIMaster.isRestartPressed = false;
+		StartScreen.hasJustStarted = true;
+		AudioMaster.isMusicMute = AudioMaster.isSoundMute = false;
+		LevelStart.isTutorial = false;
+		LevelMaster.lastSelectedLevel = null;
+		UICamera.lastHit = new RaycastHit();
+	}
+
+	public void Dispose() { Host.Clear(); }
+
+	protected static void Run(float seconds)
+	{
+		for (float t = 0; t < seconds; t += Frame) Host.Step(Frame);
+	}
+
+	/// <summary>Holds a button for one frame, then lets the given seconds pass.</summary>
+	protected static void Press(string button, float seconds = 1f)
+	{
+		Input.SetButton(button, true);
+		Host.Step(Frame);
+		Input.SetButton(button, false);
+		Run(seconds);
+	}
+
+	/// <summary>Loads Level 1 from the example and runs frames until its game has started.</summary>
+	protected static void StartLevel1()
+	{
+		Host.sceneLoader = name => { if (name == "Level 1") Level1.Build(); };
+		Application.LoadLevel("Level 1");
+		for (int i = 0; i < 60 * 30 && !GameMaster.instance.isGameStarted; i++) Host.Step(Frame);
+		Host.Step(Frame);
+	}
+}
