@@ -425,6 +425,7 @@ public class PlayerController : MonoBehaviour {
     // Cleared because PrepareFlip adds to pivot rather than assigning it.
     pivot = Vector3.zero;
     isFlipping = false;
+    ColorTrail();
   }
 
   /// <summary>
