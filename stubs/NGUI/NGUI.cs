@@ -84,26 +84,26 @@ public class UICamera : MonoBehaviour
 	}
 }
 
-public class TweenColor : MonoBehaviour
+/// <summary>Moves a value from where it was to its target over duration seconds, at once for 0.</summary>
+public abstract class UITweener : MonoBehaviour
 {
-	UIWidget widget;
-	Color from, to;
 	float duration, elapsed;
 
-	public static TweenColor Begin(GameObject go, float duration, Color color)
+	protected static T Begin<T>(GameObject go, float duration) where T : UITweener, new()
 	{
-		TweenColor tween = go.GetComponent<TweenColor>();
+		T tween = go.GetComponent<T>();
 		if (tween == null)
-			tween = go.AddComponent<TweenColor>();
-		tween.widget = go.GetComponent<UIWidget>();
-		tween.from = tween.widget != null ? tween.widget.color : color;
-		tween.to = color;
+			tween = go.AddComponent<T>();
 		tween.duration = duration;
 		tween.elapsed = 0f;
 		tween.enabled = duration > 0f;
-		if (duration <= 0f)
-			tween.Apply(1f);
 		return tween;
+	}
+
+	protected void Play()
+	{
+		if (duration <= 0f)
+			Apply(1f);
 	}
 
 	void Update()
@@ -115,43 +115,45 @@ public class TweenColor : MonoBehaviour
 			enabled = false;
 	}
 
-	void Apply(float t)
+	protected abstract void Apply(float t);
+}
+
+public class TweenColor : UITweener
+{
+	UIWidget widget;
+	Color from, to;
+
+	public static TweenColor Begin(GameObject go, float duration, Color color)
+	{
+		TweenColor tween = Begin<TweenColor>(go, duration);
+		tween.widget = go.GetComponent<UIWidget>();
+		tween.from = tween.widget != null ? tween.widget.color : color;
+		tween.to = color;
+		tween.Play();
+		return tween;
+	}
+
+	protected override void Apply(float t)
 	{
 		if (widget != null)
 			widget.color = t >= 1f ? to : Color.Lerp(from, to, t);
 	}
 }
 
-public class TweenScale : MonoBehaviour
+public class TweenScale : UITweener
 {
 	Vector3 from, to;
-	float duration, elapsed;
 
 	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
 	{
-		TweenScale tween = go.GetComponent<TweenScale>();
-		if (tween == null)
-			tween = go.AddComponent<TweenScale>();
+		TweenScale tween = Begin<TweenScale>(go, duration);
 		tween.from = go.transform.localScale;
 		tween.to = scale;
-		tween.duration = duration;
-		tween.elapsed = 0f;
-		tween.enabled = duration > 0f;
-		if (duration <= 0f)
-			tween.Apply(1f);
+		tween.Play();
 		return tween;
 	}
 
-	void Update()
-	{
-		elapsed += Time.deltaTime;
-		float t = elapsed >= duration ? 1f : elapsed / duration;
-		Apply(t);
-		if (t >= 1f)
-			enabled = false;
-	}
-
-	void Apply(float t)
+	protected override void Apply(float t)
 	{
 		transform.localScale = t >= 1f ? to : Vector3.Lerp(from, to, t);
 	}
