@@ -138,8 +138,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -148,7 +146,6 @@ namespace UnityEngine
 			components.Add(transform);
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
@@ -243,7 +240,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		/// <summary>Setting it keeps the world pose.</summary>
 		public Transform parent
