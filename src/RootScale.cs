@@ -11,6 +11,11 @@ public class RootScale : MonoBehaviour {
     UICamera.onScreenResize += ScreenSizeChanged;
   }
 
+  private void OnDestroy()
+  {
+    UICamera.onScreenResize -= ScreenSizeChanged;
+  }
+
   private void ScreenSizeChanged()
   {
     GetComponent<UIRoot>().maximumHeight = Screen.width;
