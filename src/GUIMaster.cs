@@ -129,7 +129,7 @@ public class GUIMaster : MonoBehaviour
 				else if (Input.GetKeyDown(KeyCode.Escape)) // Show quit dialogue
 				{
 					// Do not want to show OnHomeClick's quit dialogue when timer is on last 5 seconds
-					if (TimeAttackMode.isTimeAttackMode && TimeAttackMode.timeAttackSpan.Seconds <= 4) return;
+					if (TimeAttackMode.isTimeAttackMode && TimeAttackMode.timeAttackSpan.TotalSeconds < 5) return;
 
 					if (!TimeAttackMode.isTimeAttackMode)
 					{
