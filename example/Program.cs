@@ -19,7 +19,7 @@ public static class Program
 
 		for (int i = 0; i < 60 * 30 && !GameMaster.instance.isGameStarted; i++)
 			Host.Step(Frame);
-		Host.Step(Frame);
+		RunUntilStill();
 		Console.WriteLine("Level 1 started. Commands: " + string.Join(", ", commands));
 		Console.WriteLine(State());
 
