@@ -29,6 +29,9 @@ public abstract class World : IDisposable
 
 	public void Dispose() { Host.Clear(); }
 
+	protected static GameMaster GM => GameMaster.instance;
+	protected static PlayerController P(int i) => GM.playerControllers[i];
+
 	protected static void Run(float seconds)
 	{
 		for (float t = 0; t < seconds; t += Frame) Host.Step(Frame);

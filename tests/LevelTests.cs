@@ -4,10 +4,8 @@ using Xunit;
 
 public class LevelTests : World
 {
-	static GameMaster GM => GameMaster.instance;
 	static GUIMaster Gui => GUIMaster.instance;
 	static CameraController Cam => CameraController.instance;
-	static PlayerController P(int i) => GM.playerControllers[i];
 	static bool At(int i, float x, float z) => P(i).transform.position == new Vector3(x, 2, z);
 	static float Yaw => Cam.transform.eulerAngles.y;
 

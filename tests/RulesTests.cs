@@ -12,8 +12,6 @@ public class RulesTests : World
 	/// <summary>Records the animation events of the lifter clips.</summary>
 	class Rec : MonoBehaviour { public string log = ""; void Up() { log += "U"; } void Down() { log += "D"; } }
 
-	static GameMaster GM => GameMaster.instance;
-	static PlayerController P(int i) => GM.playerControllers[i];
 
 	/// <summary>Builds Level 1 under the given scene name and runs until its game has started.</summary>
 	static void Begin(string level)

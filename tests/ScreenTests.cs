@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using static Level1;
-using P = EncryptedPlayerPrefs;
 
 /// <summary>
 /// Level selection, results, leaderboard and credits screens. The App42 stand-in keeps its scores for
@@ -98,13 +97,13 @@ public class ScreenTests : World, IDisposable
 	[Fact]
 	public void LevelGrid()
 	{
-		P.SetInt("Level 2 State", 1); P.SetFloat("Level 2 Percentage", 25);
-		P.SetInt("Level 3 State", 2);
-		P.SetInt("Level 4 State", 1); P.SetFloat("Level 4 Percentage", 50);
-		P.SetInt("Level 5 State", 1); P.SetFloat("Level 5 Percentage", 24.5f);
+		EncryptedPlayerPrefs.SetInt("Level 2 State", 1); EncryptedPlayerPrefs.SetFloat("Level 2 Percentage", 25);
+		EncryptedPlayerPrefs.SetInt("Level 3 State", 2);
+		EncryptedPlayerPrefs.SetInt("Level 4 State", 1); EncryptedPlayerPrefs.SetFloat("Level 4 Percentage", 50);
+		EncryptedPlayerPrefs.SetInt("Level 5 State", 1); EncryptedPlayerPrefs.SetFloat("Level 5 Percentage", 24.5f);
 		Grid();
 		Host.Step(Frame);
-		Assert.Equal(1, P.GetInt("Level 1 State", 0));
+		Assert.Equal(1, EncryptedPlayerPrefs.GetInt("Level 1 State", 0));
 		int[] levels = { 1, 2, 4, 5 };
 		string[] texts = { "0 %", "25 %", "50 %", "24.5 %" };
 		Color[] bars = { Color.red, Color.blue, Color.green, Color.red };
@@ -129,13 +128,13 @@ public class ScreenTests : World, IDisposable
 	[Fact]
 	public void Pages()
 	{
-		P.SetInt("Level 4 State", 1);
+		EncryptedPlayerPrefs.SetInt("Level 4 State", 1);
 		LevelMaster m = Grid();
 		Host.Step(Frame);
 		Assert.True(m.nextArrow.activeSelf); Assert.False(m.previousArrow.activeSelf);
 		Assert.False(Cell<UISprite>(4, "Background").enabled);
 		m.OnNextButtonClick();
-		Assert.Equal(2, P.GetInt("CurrentRow", 0));
+		Assert.Equal(2, EncryptedPlayerPrefs.GetInt("CurrentRow", 0));
 		Assert.True(Cell<UISprite>(4, "Background").enabled && Cell<BoxCollider>(4, "Background").enabled);
 		Assert.True(Cell<UISprite>(5, "Background").enabled && !Cell<BoxCollider>(5, "Background").enabled);
 		Assert.False(Cell<UISprite>(1, "Background").enabled || Cell<BoxCollider>(1, "Background").enabled);
@@ -144,7 +143,7 @@ public class ScreenTests : World, IDisposable
 		Assert.True(Cell<UISprite>(13, "Background").enabled);
 		Assert.False(m.nextArrow.activeSelf); Assert.True(m.previousArrow.activeSelf);
 		m.OnPreviousButtonClick();
-		Assert.Equal(4, P.GetInt("CurrentRow", 0));
+		Assert.Equal(4, EncryptedPlayerPrefs.GetInt("CurrentRow", 0));
 		Assert.True(m.nextArrow.activeSelf && m.previousArrow.activeSelf);
 		scene = n => Grid();
 		Application.LoadLevel("Level Selection");
@@ -247,7 +246,7 @@ public class ScreenTests : World, IDisposable
 			Host.Step(Frame);
 			s.OnNextClick();
 			Assert.Equal(row, LevelMaster.currentRow);
-			Assert.Equal(row, P.GetInt("CurrentRow", 0));
+			Assert.Equal(row, EncryptedPlayerPrefs.GetInt("CurrentRow", 0));
 			Run(0.2f);
 			Assert.Equal(next, loads[loads.Count - 1]);
 		}
@@ -270,7 +269,7 @@ public class ScreenTests : World, IDisposable
 		ScoreTable.currentDoubleTime = 95.5; ScoreTable.currentMoves = "40";
 		s.OnSubmitClick();
 		Assert.Equal(new[] { "Leaderboard" }, loads);
-		Assert.Equal("Ann", P.GetString("PlayerName", ""));
+		Assert.Equal("Ann", EncryptedPlayerPrefs.GetString("PlayerName", ""));
 	}
 
 	[Fact]
@@ -314,7 +313,7 @@ public class ScreenTests : World, IDisposable
 			Leaderboard.SavePlayerScore("PlayerTime", name, time);
 			Leaderboard.SavePlayerScore("PlayerMoves", name, moves);
 		}
-		P.SetString("PlayerName", "Ann");
+		EncryptedPlayerPrefs.SetString("PlayerName", "Ann");
 		Leaderboard b = Board();
 		b.maxPlayers = 1;
 		Host.Step(Frame);
@@ -324,7 +323,7 @@ public class ScreenTests : World, IDisposable
 		Run(1.5f);
 		Assert.Equal("Your rank is 1/2", b.playerRankLabel.text);
 		Assert.True(Red(b, 0));
-		P.SetString("PlayerName", "Zed");
+		EncryptedPlayerPrefs.SetString("PlayerName", "Zed");
 		Run(1.5f);
 		Assert.Equal("Your rank is not found.", b.playerRankLabel.text);
 		Assert.False(Red(b, 0));
