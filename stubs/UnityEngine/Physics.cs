@@ -142,21 +142,21 @@ namespace UnityEngine
 		internal static void SendTriggers()
 		{
 			List<BoxCollider> boxes = new List<BoxCollider>(Boxes());
-			Dictionary<(Collider, Collider), bool> now = new Dictionary<(Collider, Collider), bool>();
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
 			foreach (BoxCollider trigger in boxes)
 			{
 				if (!trigger.isTrigger) continue;
 				foreach (BoxCollider other in boxes)
 				{
 					if (other == trigger || other.gameObject == trigger.gameObject || !Overlap(trigger, other)) continue;
-					if (other.isTrigger && now.ContainsKey((other, trigger))) continue;
-					now[(trigger, other)] = true;
-					string message = Host.contacts.ContainsKey((trigger, other)) || Host.contacts.ContainsKey((other, trigger)) ? "OnTriggerStay" : "OnTriggerEnter";
+					if (other.isTrigger && now.Contains((other, trigger))) continue;
+					now.Add((trigger, other));
+					string message = Host.contacts.Contains((trigger, other)) || Host.contacts.Contains((other, trigger)) ? "OnTriggerStay" : "OnTriggerEnter";
 					Send(trigger, other, message);
 				}
 			}
-			foreach ((Collider, Collider) pair in Host.contacts.Keys)
-				if (!now.ContainsKey(pair) && !now.ContainsKey((pair.Item2, pair.Item1)) && pair.Item1 && pair.Item2)
+			foreach ((Collider, Collider) pair in Host.contacts)
+				if (!now.Contains(pair) && !now.Contains((pair.Item2, pair.Item1)) && pair.Item1 && pair.Item2)
 					Send(pair.Item1, pair.Item2, "OnTriggerExit");
 			Host.contacts = now;
 		}
