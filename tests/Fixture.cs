@@ -46,11 +46,11 @@ public abstract class World : IDisposable
 		Run(seconds);
 	}
 
-	/// <summary>Loads Level 1 from the example and runs frames until its game has started.</summary>
-	protected static void StartLevel1()
+	/// <summary>Loads the example's Level 1 under the given scene name and runs frames until its game has started.</summary>
+	protected static void StartLevel1(string level = "Level 1")
 	{
-		Host.sceneLoader = name => { if (name == "Level 1") Level1.Build(); };
-		Application.LoadLevel("Level 1");
+		Host.sceneLoader = name => { if (name == level) Level1.Build(); };
+		Application.LoadLevel(level);
 		for (int i = 0; i < 60 * 30 && !GameMaster.instance.isGameStarted; i++) Host.Step(Frame);
 		Host.Step(Frame);
 	}

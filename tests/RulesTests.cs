@@ -12,16 +12,6 @@ public class RulesTests : World
 	/// <summary>Records the animation events of the lifter clips.</summary>
 	class Rec : MonoBehaviour { public string log = ""; void Up() { log += "U"; } void Down() { log += "D"; } }
 
-
-	/// <summary>Builds Level 1 under the given scene name and runs until its game has started.</summary>
-	static void Begin(string level)
-	{
-		Host.sceneLoader = n => Level1.Build();
-		Application.LoadLevel(level);
-		for (int i = 0; i < 2000 && !GM.isGameStarted; i++) Host.Step(Frame);
-		Host.Step(Frame);
-	}
-
 	/// <summary>Selects cube i as a click on it does, then presses the key.</summary>
 	static void Go(int i, string key, float seconds = 1)
 	{
@@ -150,7 +140,7 @@ public class RulesTests : World
 	[Fact]
 	public void ColourTrail()
 	{
-		Begin("Level Bonus 3");
+		StartLevel1("Level Bonus 3");
 		Assert.Equal(F.Green, FloorAt(0, 2).colorType);
 		Go(0, "Right");
 		Go(1, "Right");
@@ -334,7 +324,7 @@ public class RulesTests : World
 		E.SetFloat("Level 30 Percentage", 40);
 		void End(string level, int moves, int calls)
 		{
-			Begin(level);
+			StartLevel1(level);
 			GM.PlayerMoves = moves;
 			for (int i = 0; i < calls; i++) GM.StartCoroutine(GM.EndGame());
 			Run(0.2f);
