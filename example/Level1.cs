@@ -54,6 +54,7 @@ public static class Level1
 		cube.AddComponent<AudioSource>();
 		Animated(cube, "EndGame", 0.5f);
 		PlayerController player = cube.AddComponent<PlayerController>();
+		player.enabled = false;
 		player.colorType = colorType;
 		player.normal = new Texture2D(1, 1);
 		player.selected = new Texture2D(1, 1);

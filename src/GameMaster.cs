@@ -377,7 +377,7 @@ public class GameMaster : MonoBehaviour
 			string currentLevelName = Application.loadedLevelName;
 
 			// Get level index
-			int currentLevelIndex = int.Parse(currentLevelName.Replace("Level ", string.Empty));
+			int.TryParse(currentLevelName.Replace("Level ", string.Empty), out int currentLevelIndex);
 
 			// Get next level name
 			string nextLevelName = "Level " + (currentLevelIndex + 1);

@@ -54,6 +54,8 @@ public class LevelTests : World
 	[Fact]
 	public void LevelStart()
 	{
+		System.IO.TextWriter stderr = Console.Error, errors = new System.IO.StringWriter();
+		Console.SetError(errors);
 		Load();
 		Run(0.5f);
 		Assert.Equal(Cam.vortexIntroSFX, Cam.myAudio.clip);
@@ -65,6 +67,8 @@ public class LevelTests : World
 		Assert.True(GM.isGameStarted && Gui.enabled && !Cam.isOrbiting);
 		Assert.Equal(Cam.levelMusic, Cam.myAudio.clip);
 		Assert.Equal(1f, Cam.myAudio.volume);
+		Console.SetError(stderr);
+		Assert.Equal("", errors.ToString());
 	}
 
 	[Fact]

@@ -152,6 +152,11 @@ public class RulesTests : World
 		Assert.Equal(F.White, FloorAt(2, 0).colorType);
 		Assert.True(FloorAt(2, 0).renderer.material.color == Color.white);
 		Assert.Equal(F.Red, FloorAt(0, 0).colorType);
+		for (int i = 0; i < 6; i++) Go(i / 2, "Right");
+		Run(3);
+		Assert.Equal("Score Table", Application.loadedLevelName);
+		Assert.Equal(ScoreTable.percentage, E.GetFloat("Level Bonus 3 Percentage"));
+		Assert.True(ScoreTable.percentage > 0);
 	}
 
 	[Fact]
