@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Level1;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -53,5 +54,30 @@ public abstract class World : IDisposable
 		Application.LoadLevel(level);
 		for (int i = 0; i < 60 * 30 && !GameMaster.instance.isGameStarted; i++) Host.Step(Frame);
 		Host.Step(Frame);
+	}
+
+	/// <summary>The "Level Selection" scene: five pages of three cells, "Level 1" to "Level 15".</summary>
+	protected static LevelMaster Grid()
+	{
+		GameObject go = Make("LevelMaster");
+		AudioSource audio = go.AddComponent<AudioSource>();
+		LevelMaster m = go.AddComponent<LevelMaster>();
+		m.rows = Make("Rows", m.transform).transform;
+		for (int i = 0; i < 15; i++)
+		{
+			if (i % 3 == 0) Make("Page", m.rows);
+			Transform c = Make("Level " + (i + 1), m.rows.GetChild(i / 3)).transform, f = Make("Forground", c).transform;
+			GameObject bg = Make("Background", c);
+			bg.AddComponent<UISprite>(); bg.AddComponent<BoxCollider>();
+			UIHover hover = bg.AddComponent<UIHover>();
+			hover.rows = m.rows; hover.audioTarget = audio; hover.hoverSFX = Clip("LevelHover");
+			Make("ProgressBarBG", f).AddComponent<UISprite>(); Make("ProgressBarFG", f).AddComponent<UISprite>();
+			Label("ProgressBarPercentage", f); Make("Lock", c).AddComponent<UISprite>(); Label("Label", c);
+		}
+		m.nextArrow = Make("Next"); m.previousArrow = Make("Previous");
+		m.loadingLabel = Label("Loading", null);
+		m.mainMenuMusic = Clip("MenuTheme");
+		m.clickButtonSFX = Clip("Click");
+		return m;
 	}
 }

@@ -14,7 +14,7 @@ public class MenuTests : World
 
 	public MenuTests()
 	{
-		Host.sceneLoader = n => { if (n == "Main Menu") Menu(); else if (n == "Level Selection") Grid(); };
+		Host.sceneLoader = n => { if (n == "Main Menu") Menu(); else if (n == "Level Selection") master = Grid(); };
 	}
 
 	/// <summary>The "Main Menu" scene: music, AudioMaster, the disabled handler with its buttons, the splash.</summary>
@@ -55,38 +55,6 @@ public class MenuTests : World
 		splash.mainMenuHandler = menu;
 		splash.music = music;
 		splash.logoNames = new[] { "StudioLogo", "EngineLogo" };
-	}
-
-	/// <summary>The "Level Selection" scene with one page of two cells.</summary>
-	void Grid()
-	{
-		GameObject go = Make("LevelMaster");
-		AudioSource audio = go.AddComponent<AudioSource>();
-		master = go.AddComponent<LevelMaster>();
-		master.rows = Make("Rows").transform;
-		Transform page = Make("Page", master.rows).transform;
-		for (int i = 1; i <= 2; i++)
-		{
-			Transform cell = Make("Level " + i, page).transform;
-			GameObject background = Make("Background", cell);
-			background.AddComponent<UISprite>();
-			background.AddComponent<BoxCollider>();
-			UIHover hover = background.AddComponent<UIHover>();
-			hover.rows = master.rows;
-			hover.audioTarget = audio;
-			hover.hoverSFX = Clip("LevelHover");
-			Transform bar = Make("Forground", cell).transform;
-			Make("ProgressBarBG", bar).AddComponent<UISprite>();
-			Make("ProgressBarFG", bar).AddComponent<UISprite>();
-			Label("ProgressBarPercentage", bar);
-			Make("Lock", cell).AddComponent<UISprite>();
-			Label("Label", cell);
-		}
-		master.nextArrow = Make("Next");
-		master.previousArrow = Make("Previous");
-		master.mainMenuMusic = Clip("MenuTheme");
-		master.clickButtonSFX = Clip("Click");
-		master.loadingLabel = Label("Loading", null);
 	}
 
 	static void Load(string scene = "Main Menu")
@@ -294,7 +262,7 @@ public class MenuTests : World
 	{
 		StartScreen.hasJustStarted = false;
 		EncryptedPlayerPrefs.SetInt("Level 2 State", 1);
-		Grid();
+		master = Grid();
 		Transform page = master.rows.GetChild(0);
 		foreach (int i in new[] { 0, 1, 0 })
 		{

@@ -28,26 +28,6 @@ public class ScreenTests : World, IDisposable
 
 	static GameObject Sfx(string name) { GameObject go = Make(name); go.AddComponent<AudioSource>(); return go; }
 
-	// Five pages of three cells, "Level 1" to "Level 15".
-	static LevelMaster Grid()
-	{
-		LevelMaster m = Sfx("LevelMaster").AddComponent<LevelMaster>();
-		m.rows = Make("Rows", m.transform).transform;
-		for (int i = 0; i < 15; i++)
-		{
-			if (i % 3 == 0) Make("Page", m.rows);
-			Transform c = Make("Level " + (i + 1), m.rows.GetChild(i / 3)).transform, f = Make("Forground", c).transform;
-			GameObject bg = Make("Background", c);
-			bg.AddComponent<UISprite>(); bg.AddComponent<UIHover>(); bg.AddComponent<BoxCollider>();
-			Make("ProgressBarBG", f).AddComponent<UISprite>(); Make("ProgressBarFG", f).AddComponent<UISprite>();
-			Label("ProgressBarPercentage", f); Make("Lock", c).AddComponent<UISprite>(); Label("Label", c);
-		}
-		m.nextArrow = Make("Next"); m.previousArrow = Make("Previous");
-		m.loadingLabel = Label("Loading", null);
-		m.clickButtonSFX = m.mainMenuMusic = Clip("Click");
-		return m;
-	}
-
 	static T Cell<T>(int level, string part, string sub = null) where T : Component
 	{
 		Transform t = GameObject.Find("Level " + level).transform.FindChild(part);
@@ -252,7 +232,7 @@ public class ScreenTests : World, IDisposable
 		}
 	}
 
-	// The first pair; saving it again leaves the store as the other tests expect it.
+	// Ann's pair, as LeaderboardShowsBothRankings saves it; saving it again leaves the store as the other tests expect it.
 	[Fact]
 	public void SubmitAScore()
 	{
