@@ -31,7 +31,7 @@ public static class Level1
 		return animation;
 	}
 
-	public static GameObject Tile(Vector3 position, Floor.ColorType colorType = Floor.ColorType.White)
+	public static GameObject Tile(Vector3 position)
 	{
 		GameObject tile = Make("Tile");
 		tile.tag = "Floor";
@@ -39,7 +39,7 @@ public static class Level1
 		tile.transform.position = position;
 		tile.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
 		tile.AddComponent<Renderer>();
-		tile.AddComponent<Floor>().colorType = colorType;
+		tile.AddComponent<Floor>();
 		return tile;
 	}
 

@@ -62,7 +62,7 @@ namespace com.shephertz.app42.paas.sdk.csharp.game
 
 		public void SetOtherMetaHeaders(Dictionary<string, string> headers)
 		{
-			otherMetaHeaders = headers ?? new Dictionary<string, string>();
+			otherMetaHeaders = headers;
 		}
 
 		public void SaveUserScore(string gameName, string userName, double score, App42CallBack callBack)

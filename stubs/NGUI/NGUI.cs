@@ -6,12 +6,10 @@ public class UIRect : MonoBehaviour
 	public class AnchorPoint
 	{
 		public float relative;
-		public float absolute;
 
 		public void Set(float relative, float absolute)
 		{
 			this.relative = relative;
-			this.absolute = absolute;
 		}
 	}
 }
@@ -33,7 +31,7 @@ public class UIWidget : UIRect
 
 public class UILabel : UIWidget
 {
-	public enum Effect { None, Shadow, Outline }
+	public enum Effect { None, Outline }
 
 	public string text = "";
 	public int fontSize = 16;

@@ -99,8 +99,6 @@ namespace UnityEngine
 		AnimationClip playing;
 		float time;
 
-		public bool isPlaying { get { return playing != null; } }
-
 		public void AddClip(AnimationClip clip, string newName) { clips[newName] = clip; }
 
 		public bool Play() { return Play(clip); }
@@ -149,8 +147,7 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		internal Vector3[] positions = new Vector3[2];
-		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+		public void SetPosition(int index, Vector3 position) { }
 	}
 
 	public class ParticleSystem : Component

@@ -1,6 +1,5 @@
 // Stands in for Unity's maths types: Vector2, Vector3, Quaternion, Color, Mathf and Random.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -47,13 +46,6 @@ namespace UnityEngine
 		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
 		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
-		public override bool Equals(object other) =>
-			other is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
-		public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
-
-		public override string ToString() =>
-			string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
-
 		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 
@@ -73,29 +65,22 @@ namespace UnityEngine
 		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
 		{
 			float deltaTime = Time.deltaTime;
-			float maxSpeed = float.PositiveInfinity;
 			smoothTime = Mathf.Max(0.0001f, smoothTime);
 			float omega = 2f / smoothTime;
 			float x = omega * deltaTime;
 			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
 
 			Vector3 change = current - target;
-			Vector3 originalTo = target;
-			float maxChange = maxSpeed * smoothTime;
-			float sqr = change.sqrMagnitude;
-			if (sqr > maxChange * maxChange)
-				change = change / Mathf.Sqrt(sqr) * maxChange;
-			target = current - change;
 
 			Vector3 temp = (currentVelocity + omega * change) * deltaTime;
 			currentVelocity = (currentVelocity - omega * temp) * exp;
 			Vector3 output = target + (change + temp) * exp;
 
-			// Do not overshoot the original target.
-			if (Dot(originalTo - current, output - originalTo) > 0f)
+			// Do not overshoot the target.
+			if (Dot(target - current, output - target) > 0f)
 			{
-				output = originalTo;
-				currentVelocity = (output - originalTo) / deltaTime;
+				output = target;
+				currentVelocity = Vector3.zero;
 			}
 			return output;
 		}
@@ -122,16 +107,6 @@ namespace UnityEngine
 			Vector3 t = 2f * Vector3.Cross(u, v);
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
-
-		public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-		public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
-		public override bool Equals(object other) =>
-			other is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
-		public override int GetHashCode() =>
-			x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-
-		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
 		public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
@@ -178,7 +153,6 @@ namespace UnityEngine
 				}
 				return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
 			}
-			set { this = Euler(value); }
 		}
 
 		static float Wrap(double radians)
@@ -195,7 +169,6 @@ namespace UnityEngine
 		public float r, g, b, a;
 
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 
 		public static Color red => new Color(1f, 0f, 0f, 1f);
 		public static Color green => new Color(0f, 1f, 0f, 1f);
@@ -205,7 +178,6 @@ namespace UnityEngine
 		public static Color magenta => new Color(1f, 0f, 1f, 1f);
 		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
 		public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
-		public static Color clear => new Color(0f, 0f, 0f, 0f);
 
 		public static Color Lerp(Color a, Color b, float t)
 		{
@@ -220,11 +192,6 @@ namespace UnityEngine
 			return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
 		}
 		public static bool operator !=(Color c, Color d) => !(c == d);
-
-		public override bool Equals(object other) =>
-			other is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
-		public override int GetHashCode() =>
-			r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
 	}
 
 	public static class Mathf
@@ -233,7 +200,6 @@ namespace UnityEngine
 		public const float Deg2Rad = PI / 180f;
 
 		public static float Abs(float f) => Math.Abs(f);
-		public static int Abs(int value) => Math.Abs(value);
 		public static float Max(float a, float b) => a > b ? a : b;
 		public static float Sqrt(float f) => (float)Math.Sqrt(f);
 

@@ -25,11 +25,9 @@ namespace UnityEngine
 
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 
-		public override bool Equals(object o) { return o is Object other ? this == other : o == null && IsNull(this); }
+		public override bool Equals(object o) { return this == o as Object; }
 
 		public override int GetHashCode() { return base.GetHashCode(); }
-
-		public override string ToString() { return name; }
 
 		/// <summary>Takes effect at the end of the frame.</summary>
 		public static void Destroy(Object o)
@@ -39,7 +37,7 @@ namespace UnityEngine
 
 		public static void DontDestroyOnLoad(Object o)
 		{
-			GameObject go = o as GameObject ?? ((Component)o).gameObject;
+			GameObject go = ((Component)o).gameObject;
 			go.transform.root.gameObject.keepOnLoad = true;
 		}
 
