@@ -230,11 +230,10 @@ public class EnemyController : MonoBehaviour
 	{
 		Vector3 angle = myTransform.eulerAngles;
 
-		// X is taken from the rounded Y angle and Z is forced to zero, so only the yaw survives as
-		// a multiple of 90.
-		angle.x = Mathf.Round(angle.y / 90) * 90;
+		// Each angle is rounded to a multiple of 90, so the roll keeps no drift.
+		angle.x = Mathf.Round(angle.x / 90) * 90;
 		angle.y = Mathf.Round(angle.y / 90) * 90;
-		angle.z = 0;
+		angle.z = Mathf.Round(angle.z / 90) * 90;
 
 		myTransform.eulerAngles = angle;
 	}

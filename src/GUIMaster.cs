@@ -401,13 +401,15 @@ public class GUIMaster : MonoBehaviour
 		topLeft.SetActive(show);
 
 		// In time attack mode the normal-mode controls are always hidden, and otherwise the
-		// time-attack restart sprite is, whichever value show has.
+		// time-attack restart sprite is, whichever value show has; the mode's own follow show.
 		if (TimeAttackMode.isTimeAttackMode)
 		{
 			normalMode.SetActive(false);
+			timeAttackRestartSprite.SetActive(show);
 		}
 		else // Normal Mode
 		{
+			normalMode.SetActive(show);
 			timeAttackRestartSprite.SetActive(false);
 		}
 	}

@@ -54,6 +54,8 @@ public class LaserProjector : MonoBehaviour
 	private void CastLaser()
 	{
 		RaycastHit[] hits = Physics.RaycastAll(myTransform.position, laserDirection, laserLength + 1, GameMaster.instance.playerLayerMask);
+		// RaycastAll's hits come in no order; the nearest must be met first.
+		System.Array.Sort(hits, (RaycastHit p1, RaycastHit p2) => p1.distance.CompareTo(p2.distance));
 		// Clears last step's hits before the new cast so shapes that left the beam lose their
 		// inside flag.
 		ResetPlayers();

@@ -109,7 +109,7 @@ public class Leaderboard : MonoBehaviour
 
     public void OnBackClick()
     {
-        if (!myAudio.isPlaying)
+        if (myAudio.isPlaying)
             myAudio.Stop();
 
         myAudio.PlayOneShot(clickButtonSFX);
@@ -223,7 +223,9 @@ public class Leaderboard : MonoBehaviour
 
         public void OnException(Exception exception)
         {
-            // A failed save still opens the leaderboard scene, and saveCounter is left as it is.
+            // A failed save still opens the leaderboard scene, and saveCounter starts over for the
+            // next pair.
+            saveCounter = 0;
             Application.LoadLevel("Leaderboard");
         }
     }

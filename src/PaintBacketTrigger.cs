@@ -66,5 +66,6 @@ public class PaintBacketTrigger : MonoBehaviour {
 
       yield return new WaitForSeconds(0f);
     }
+    owner.color = endColor;
   }
 }

@@ -460,6 +460,9 @@ public class PlayerController : MonoBehaviour {
               case Floor.ColorType.Blue:
                 hit.transform.renderer.material.color = Color.blue;
                 break;
+              case Floor.ColorType.White:
+                hit.transform.renderer.material.color = Color.white;
+                break;
             }
           }
         }
@@ -471,9 +474,9 @@ public class PlayerController : MonoBehaviour {
   {
     Vector3 localAngle = myTransform.eulerAngles;
 
-    localAngle.x = Mathf.Round(localAngle.y / 90) * 90;
+    localAngle.x = Mathf.Round(localAngle.x / 90) * 90;
     localAngle.y = Mathf.Round(localAngle.y / 90) * 90;
-    localAngle.z = 0;
+    localAngle.z = Mathf.Round(localAngle.z / 90) * 90;
 
     myTransform.eulerAngles = localAngle;
   }

@@ -234,9 +234,9 @@ public class LevelTests : World
 		QuickStart();
 		Gui.OnHomeClick();
 		Gui.OnPauseClick();
-		Assert.True(GM.isGamePaused && Gui.quitConfirmation.activeSelf && !Gui.pause.activeSelf && !Shown("Top"));
+		Assert.True(GM.isGamePaused && Gui.quitConfirmation.activeSelf && !Gui.pause.activeSelf && !Shown("Top") && !Shown("NormalMode"));
 		Gui.OnNoClick();
-		Assert.True(!GM.isGamePaused && !Gui.quitConfirmation.activeSelf && Shown("Top"));
+		Assert.True(!GM.isGamePaused && !Gui.quitConfirmation.activeSelf && Shown("Top") && Shown("NormalMode"));
 		Tap(b => Input.SetKey(KeyCode.Escape, b));
 		Assert.True(GM.isGamePaused && Gui.quitConfirmation.activeSelf);
 		Gui.OnYesClick();
@@ -340,7 +340,7 @@ public class LevelTests : World
 		Assert.False(Gui.quitConfirmation.activeSelf);
 		TimeAttackMode.timeAttackSpan = TimeSpan.FromSeconds(0.5);
 		Run(1);
-		Assert.True(Gui.timeOut.activeSelf && GM.isGamePaused && !Shown("Top"));
+		Assert.True(Gui.timeOut.activeSelf && GM.isGamePaused && !Shown("Top") && !Shown("TimeAttackRestartSprite"));
 		Gui.timeOut.GetComponent<TimeOutHandler>().OnTimeOut();
 		Assert.True(Gui.timeAttackDialogue.activeSelf);
 		Gui.OnTimeAttackYesClick();

@@ -92,6 +92,12 @@ public class RulesTests : World
 		Assert.Equal(200f, beam.size.z);
 		Go(1, "Up");
 		Is(1, 2, 2, 2, "3");
+		// The nearest hit counts first, though the red cube was made before the green one.
+		P(0).transform.position = new Vector3(2, 2, 2);
+		P(1).transform.position = new Vector3(2, 2, 0);
+		Run(0.1f);
+		Assert.True(P(0).isInsideLaser && P(1).isInsideLaser);
+		Assert.Equal(3f, beam.size.z);
 	}
 
 	[Fact]

@@ -62,6 +62,7 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask)
 		{
 			List<RaycastHit> hits = Cast(origin, direction, distance, layerMask, 0);
+			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			hit = hits.Count > 0 ? hits[0] : new RaycastHit();
 			return hits.Count > 0;
 		}
@@ -87,7 +88,7 @@ namespace UnityEngine
 				if (box.enabled) yield return box;
 		}
 
-		/// <summary>Hits sorted by distance; a box the ray starts inside is not hit.</summary>
+		/// <summary>Hits in the colliders' order, as unordered as Unity's RaycastAll; a box the ray starts inside is not hit.</summary>
 		static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float distance, int layerMask, float grow)
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();
@@ -119,7 +120,6 @@ namespace UnityEngine
 				float at = Math.Max(enter, 0);
 				hits.Add(new RaycastHit { collider = box, distance = at, point = origin + dir * at, normal = normal });
 			}
-			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			return hits;
 		}
 
