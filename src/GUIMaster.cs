@@ -401,7 +401,7 @@ public class GUIMaster : MonoBehaviour
 		topLeft.SetActive(show);
 
 		// In time attack mode the normal-mode controls are always hidden, and otherwise the
-		// time-attack restart sprite is, whichever value show has; the mode's own follow show.
+		// time-attack restart sprite is; the current mode's own controls follow show.
 		if (TimeAttackMode.isTimeAttackMode)
 		{
 			normalMode.SetActive(false);
