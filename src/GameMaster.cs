@@ -486,8 +486,8 @@ public class GameMaster : MonoBehaviour
 			// Each ratio is 1 when the run matches the reference, so 200 / (1 + 1) = 100; slower
 			// or longer runs lower it, e.g. ratios 2 and 2 give 50.
 			float movesPercentage = topMoves == 0 ? 100 : (float) TimeAttackMode.TotalMoves / topAttackMoves;
-			float timePercertage = topTime == 0 ?  100 : (float) timeSpent.TotalSeconds / topAttackTime;
-			percentage = 200 / (movesPercentage + timePercertage);
+			float timePercentage = topTime == 0 ?  100 : (float) timeSpent.TotalSeconds / topAttackTime;
+			percentage = 200 / (movesPercentage + timePercentage);
 
 			if (percentage > 100)
 			{

@@ -240,7 +240,7 @@ public class LaserProjector : MonoBehaviour
 		}
 	}
 
-	public bool IsParralowWith(Vector3 direction)
+	public bool IsParallelWith(Vector3 direction)
 	{
 		// True when both directions lie on the same axis, either way along it; e.g. right and left
 		// match.
@@ -249,14 +249,14 @@ public class LaserProjector : MonoBehaviour
 
 	private string GetClosestPlayerName(RaycastHit[] hits)
 	{
-		List<RaycastHit> test = new List<RaycastHit>(hits);
-		test.Sort((RaycastHit p1, RaycastHit p2) => p1.distance.CompareTo(p2.distance));
+		List<RaycastHit> sortedHits = new List<RaycastHit>(hits);
+		sortedHits.Sort((RaycastHit p1, RaycastHit p2) => p1.distance.CompareTo(p2.distance));
 
-		for (int i = 0; i < test.Count; i++)
+		for (int i = 0; i < sortedHits.Count; i++)
 		{
-			if (test[i].transform.GetComponent<PlayerController>().colorType == colorType)
+			if (sortedHits[i].transform.GetComponent<PlayerController>().colorType == colorType)
 			{
-				return test[i].transform.name;
+				return sortedHits[i].transform.name;
 			}
 		}
 

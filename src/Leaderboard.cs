@@ -183,18 +183,18 @@ public class Leaderboard : MonoBehaviour
         {
             Game game = (Game)response;
 
-            IList<Game.Score> sampleScore = game.GetScoreList();
+            IList<Game.Score> scores = game.GetScoreList();
 
             // Any category other than "PlayerTime" is stored as moves.
             if (scoreCatagoryName == "PlayerTime")
             {
-                instance.timeScore = new Game.Score[sampleScore.Count];
-                sampleScore.CopyTo(instance.timeScore, 0);
+                instance.timeScore = new Game.Score[scores.Count];
+                scores.CopyTo(instance.timeScore, 0);
             }
             else
             {
-                instance.movesScore = new Game.Score[sampleScore.Count];
-                sampleScore.CopyTo(instance.movesScore, 0);
+                instance.movesScore = new Game.Score[scores.Count];
+                scores.CopyTo(instance.movesScore, 0);
             }
         }
 

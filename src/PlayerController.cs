@@ -250,7 +250,7 @@ public class PlayerController : MonoBehaviour {
         for (int i = 0; i < hittenLaserProjectors.Count; i++)
         {
           LaserProjector laserProjector = hittenLaserProjectors[i];
-          if (laserProjector.IsParralowWith(direction)
+          if (laserProjector.IsParallelWith(direction)
             && this.colorType != laserProjector.colorType
             && this.colorType != ColorType.White
             && !Physics.Raycast(myTransform.position, direction, 2, GameMaster.instance.walkableLayerMask))
@@ -472,13 +472,13 @@ public class PlayerController : MonoBehaviour {
 
   private void ClampAngle()
   {
-    Vector3 localAngle = myTransform.eulerAngles;
+    Vector3 angle = myTransform.eulerAngles;
 
-    localAngle.x = Mathf.Round(localAngle.x / 90) * 90;
-    localAngle.y = Mathf.Round(localAngle.y / 90) * 90;
-    localAngle.z = Mathf.Round(localAngle.z / 90) * 90;
+    angle.x = Mathf.Round(angle.x / 90) * 90;
+    angle.y = Mathf.Round(angle.y / 90) * 90;
+    angle.z = Mathf.Round(angle.z / 90) * 90;
 
-    myTransform.eulerAngles = localAngle;
+    myTransform.eulerAngles = angle;
   }
 
   /// <summary>

@@ -43,8 +43,8 @@ public class SpriteAdjuster : MonoBehaviour {
 				transform.localPosition = new Vector3(mySprite.width + mySprite.width * 0.82f, mySprite.width + mySprite.width * 0.35f, transform.localPosition.z);
 				break;
 			case "RightArrowSprite":
-				float temp = mySprite.width * 0.65f;
-				transform.localPosition = new Vector3((mySprite.width * 2) + temp, temp, transform.localPosition.z);
+				float offset = mySprite.width * 0.65f;
+				transform.localPosition = new Vector3((mySprite.width * 2) + offset, offset, transform.localPosition.z);
 				break;
 			case "LeftArrowSprite":
 				transform.localPosition = new Vector3(mySprite.width, mySprite.width * 0.65f, transform.localPosition.z);
