@@ -40,7 +40,7 @@ public class GUIMaster : MonoBehaviour
 	// Initialize script without SerializeField
 	public void Initialize ()
 	{
-		if (!myAudio) myAudio = GetComponent<AudioSource>() as AudioSource;
+		if (!myAudio) myAudio = GetComponent<AudioSource>();
 	}
 
 	void Start ()
@@ -440,7 +440,7 @@ public class GUIMaster : MonoBehaviour
 	public void PlayOneShot (AudioClip clip)
 	{
 		// May run before Initialize, so the AudioSource is fetched on demand.
-		if (!myAudio) myAudio = GetComponent<AudioSource>() as AudioSource;
+		if (!myAudio) myAudio = GetComponent<AudioSource>();
 
 		myAudio.clip = clip;
 		// Unlike AudioSource.PlayOneShot, this replaces the clip and so cuts off any sound already

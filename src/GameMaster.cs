@@ -471,7 +471,7 @@ public class GameMaster : MonoBehaviour
 		{
 			// Best moves over moves taken, capped at 100: topMoves 10 and 20 moves gives 50; fewer
 			// moves than the best still gives 100.
-			percentage = topMoves == 0 ? 100 : (float) topMoves / (float) PlayerMoves * 100;
+			percentage = topMoves == 0 ? 100 : (float) topMoves / PlayerMoves * 100;
 
 			if (percentage > 100)
 			{
@@ -507,8 +507,6 @@ public class GameMaster : MonoBehaviour
 		}
 
 		// Maps 0–100 percent onto 0–3 stars, e.g. 50 percent gives 1.50.
-		string starString = (3 * percentage / 100).ToString("F2");
-
-		return float.Parse(starString);
+		return float.Parse((3 * percentage / 100).ToString("F2"));
 	}
 }

@@ -65,12 +65,10 @@ public class LaserProjector : MonoBehaviour
 			for (int i = 0; i < hits.Length; i++)
 			{
 				RaycastHit hit = hits[i];
-				PlayerController.ColorType hittenPlayerColorType = PlayerController.ColorType.Red;
 
 				if (hit.transform != null)
 				{
 					PlayerController hittenPlayer = hit.transform.GetComponent<PlayerController>();
-					hittenPlayerColorType = hittenPlayer.colorType;
 					hittenPlayer.isInsideLaser = true;
 
 					if (!hittenPlayer.hittenLaserProjectors.Contains(this))
@@ -83,7 +81,7 @@ public class LaserProjector : MonoBehaviour
 						lastHittenPlayers.Add(hittenPlayer);
 					}
 
-					if (colorType == hittenPlayerColorType)
+					if (colorType == hittenPlayer.colorType)
 					{
 						// The hit sound plays once per entry; ResetPlayers reenables it only after
 						// the shape is out of every laser.
@@ -97,9 +95,8 @@ public class LaserProjector : MonoBehaviour
 						// While the shape flips the beam stays at full length; otherwise it ends
 						// at the hit.
 						laserLength = hittenPlayer.isFlipping ? 200 : hit.distance;
-						Vector3 point = hit.point;
 						SetLaserBounds();
-						laserRenderer.SetPosition(1, point);
+						laserRenderer.SetPosition(1, hit.point);
 						return;
 					}
 					else
@@ -165,16 +162,14 @@ public class LaserProjector : MonoBehaviour
 			for (int i = 0; i < hits.Length; i++)
 			{
 				RaycastHit hit = hits[i];
-				PlayerController.ColorType hittenPlayerColorType = PlayerController.ColorType.Red;
 
 				if (hit.transform != null)
 				{
 					PlayerController hittenPlayer = hit.transform.GetComponent<PlayerController>();
-					hittenPlayerColorType = hittenPlayer.colorType;
 
 					// Leaves the endpoint where it is if a same-colour shape is still somewhere
 					// along the beam.
-					if (colorType == hittenPlayerColorType)
+					if (colorType == hittenPlayer.colorType)
 					{
 						return;
 					}

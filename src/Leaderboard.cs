@@ -248,7 +248,7 @@ public class Leaderboard : MonoBehaviour
 
     public void PopulateLeaderboard(string scoreCatagoryName)
     {
-        Game.Score[] scoreList = new Game.Score[0];
+        Game.Score[] scoreList;
 
         if (scoreCatagoryName == "PlayerTime")
         {

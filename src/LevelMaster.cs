@@ -103,7 +103,7 @@ public class LevelMaster : MonoBehaviour
                 float levelPercentage = 0f;
 
                 if (EncryptedPlayerPrefs.HasKey(progressBarPercentageString))
-                    levelPercentage = EncryptedPlayerPrefs.HasKey(progressBarPercentageString) ? EncryptedPlayerPrefs.GetFloat(progressBarPercentageString, 0f) : 0f;
+                    levelPercentage = EncryptedPlayerPrefs.GetFloat(progressBarPercentageString, 0f);
 
                 // Only a state of 1 unlocks the cell. Any other value, including the 0 used for a
                 // missing key, shows the lock.
@@ -312,8 +312,8 @@ public class LevelMaster : MonoBehaviour
         }
 
         // Exactly five pages are assumed.
-        nextArrow.SetActive(currentRow < 5 ? true : false);
-        previousArrow.SetActive(currentRow > 1 ? true : false);
+        nextArrow.SetActive(currentRow < 5);
+        previousArrow.SetActive(currentRow > 1);
     }
 
     #endregion
