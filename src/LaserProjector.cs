@@ -94,7 +94,7 @@ public class LaserProjector : MonoBehaviour
 
 						// While the shape flips the beam stays at full length; otherwise it ends
 						// at the hit.
-						laserLength = hittenPlayer.isFlipping ? 200 : hit.distance;
+						laserLength = hittenPlayer.isFlipping ? defaultLaserLength : hit.distance;
 						SetLaserBounds();
 						laserRenderer.SetPosition(1, hit.point);
 						return;
